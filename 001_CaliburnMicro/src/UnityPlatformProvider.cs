@@ -7,7 +7,7 @@ namespace Caliburn.Micro
     /// <summary>
     /// Provides platform specific functionalty using UI / Application specific threading.
     /// </summary>
-    public class UnityPlatformProvider : IPlatformProvider
+    public class UnityPlatformProvider : DefaultPlatformProvider
     {
         private readonly SynchronizationContext synchronizationContext;
 
@@ -30,7 +30,7 @@ namespace Caliburn.Micro
         /// <summary>
         /// Determines whether the framework is in design-time mode.
         /// </summary>
-        public bool InDesignMode
+        public override bool InDesignMode
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Caliburn.Micro
         /// Begins invoking the specified operation on the UI/application thread.
         /// </summary>
         /// <param name="action">The operation.</param>
-        public void BeginOnUIThread(System.Action action)
+        public override void BeginOnUIThread(System.Action action)
         {
             synchronizationContext.Post(s => action(), null);
         }
@@ -74,10 +74,39 @@ namespace Caliburn.Micro
         }
 
         /// <summary>
+        /// Starts the work on the main thread, skipping a destroyed target as UnitySafeInvoke does;
+        /// the returned task ends when the work's task ends and carries its error or cancellation.
+        /// </summary>
+        public override Task OnUIThreadAsync(Func<Task> action)
+        {
+            var completionSource = new TaskCompletionSource<bool>();
+            synchronizationContext.Post(async s =>
+            {
+                try
+                {
+                    if (action.Target == null || !IsUnityDestroyed(action.Target))
+                        await action();
+
+                    completionSource.SetResult(true);
+                }
+                catch (OperationCanceledException)
+                {
+                    completionSource.SetCanceled();
+                }
+                catch (Exception ex)
+                {
+                    completionSource.SetException(ex);
+                }
+            }, null);
+
+            return completionSource.Task;
+        }
+
+        /// <summary>
         /// Invokes on the UI thread.
         /// </summary>
         /// <param name="action">The action to execute.</param>
-        public void OnUIThread(System.Action action)
+        public override void OnUIThread(System.Action action)
         {
             // Direct calls on the main thread skip the destroyed-target check.
             if (CheckAccess())
