@@ -158,7 +158,7 @@ namespace Caliburn.Micro.Tests
             Assert.Same(mainThread, begunOn);
             Assert.Same(mainThread, ranAtOnce);
             Assert.Equal(TaskStatus.RanToCompletion, task.Status);
-            Assert.Equal(UnityEngine.Debug.isDebugBuild, Execute.InDesignMode);
+            Assert.False(Execute.InDesignMode);
         }
 
         [Fact]
@@ -239,6 +239,23 @@ namespace Caliburn.Micro.Tests
             Assert.True(value.IsDirty);
             value.Value = 3;
             Assert.False(value.IsDirty);
+
+            var text = new UIObservable<string>("a");
+            text.Value = null;
+            Assert.True(text.IsDirty);
+        }
+
+        [Fact]
+        public void AfterCleanupSettingValueStillRunsChangeActionButNotifiesNoOldHandler()
+        {
+            var seen = new List<string>();
+            var value = new UIObservable<int>(v => seen.Add("action " + v));
+            value.PropertyChanged += (s, e) => seen.Add("changed");
+            value.Cleanup();
+
+            value.Value = 5;
+
+            Assert.Equal(new[] { "action 5" }, seen);
         }
     }
 }

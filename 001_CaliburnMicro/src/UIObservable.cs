@@ -92,7 +92,7 @@ namespace Caliburn.Micro
 
         public void Cleanup()
         {
-            PropertyChanged = null;
+            PropertyChanged = delegate { };
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Caliburn.Micro
                 if (m_Value != null)
                     return !m_Value.Equals(m_OriginalValue);
 
-                return false;
+                return m_OriginalValue != null;
             }
         }
 

@@ -34,8 +34,8 @@ namespace Caliburn.Micro
         {
             get
             {
-                // Reports debug builds as design mode, not the editor.
-                return UnityEngine.Debug.isDebugBuild;
+                // Design mode is the editor while not playing, in any build.
+                return !UnityEngine.Application.isPlaying;
             }
         }
 

@@ -9,21 +9,15 @@ namespace UnityEngine
 
     public static class Application
     {
+        // The stand-in is a player, never the editor, so it is always playing.
+        public static bool isPlaying => true;
+
         public static event Action quitting;
 
         public static void Quit()
         {
             quitting?.Invoke();
         }
-    }
-
-    public static class Debug
-    {
-#if DEBUG
-        public static bool isDebugBuild => true;
-#else
-        public static bool isDebugBuild => false;
-#endif
     }
 
     /// <summary>
