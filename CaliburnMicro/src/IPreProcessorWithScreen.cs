@@ -6,7 +6,7 @@ namespace Caliburn.Micro
     public interface IPreProcessorWithScreen
     {
         /// <summary>
-        /// Executes a process to run prior to an action or ICommand_X handler.
+        /// Executes a process to run prior to an action or ICommand handler.
         /// </summary>
         /// <param name="context">The context of the action's owner which will be used to fire the Execute action.</param>
         bool Execute(object context);
